@@ -1,0 +1,36 @@
+using UnityEngine;
+using admob;
+
+/// <summary>
+/// Start assigns Instance, so it stays null until this object's first frame; DontDestroyOnLoad
+/// keeps the banner across scene loads.
+/// </summary>
+public class AdManagerScript : MonoBehaviour
+{
+    public static AdManagerScript Instance { get; set; }
+
+    void Start()
+    {
+        Instance = this;
+
+        DontDestroyOnLoad(gameObject);
+
+        Admob.Instance().initAdmob("YOUR_ADMOB_BANNER_ID", "YOUR_ADMOB_INTERSTITIAL_ID");
+        ShowBanner();
+
+        Interop.ShowAd();
+    }
+
+    public static void ShowBanner()
+    {        
+        Admob.Instance().showBannerRelative(AdSize.SmartBanner, AdPosition.BOTTOM_CENTER, 0, "defaultBanner");
+    }
+
+    public void ShowVideo()
+    {
+        if (Admob.Instance().isInterstitialReady())
+        {
+            Admob.Instance().showInterstitial();
+        }
+    }
+}
