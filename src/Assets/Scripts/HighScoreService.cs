@@ -146,7 +146,7 @@ namespace Assets.Scripts
         public static string Name = "HighScoreProperty_Name";
         public static string Score = "HighScoreProperty_Score";
 
-        public static string Currency { get; internal set; }
+        public static string Currency = "HighScoreProperty_Currency";
         public static string Date { get; internal set; }
     }
 }
