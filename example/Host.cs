@@ -40,7 +40,8 @@ public static class Host
         }
     }
 
-    static MethodInfo Method(Type type, string name) => type.GetMethod(name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+    static MethodInfo Method(Type type, string name) =>
+        type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly).FirstOrDefault(m => m.Name == name && m.GetParameters().Length <= 1);
 
     static object Argument(Type type, string text)
     {

@@ -11,10 +11,11 @@ using Xunit;
 /// <summary>Plays the game as the example does: its scenes and its clicks, 30 frames a second.</summary>
 public sealed class Game
 {
-    /// <summary>A new run of the app, on the given PlayerPrefs file or a new one.</summary>
-    public Game(string prefs = null)
+    /// <summary>A new run of the app, on the given PlayerPrefs file or a new one, and the given high-score server or none.</summary>
+    public Game(string prefs = null, string highscores = "http://127.0.0.1:1")
     {
         PlayerPrefs.FilePath = prefs ?? NewFile();
+        Environment.SetEnvironmentVariable("HIGHSCORES_URL", highscores);
         MusicController.instance = null;
         HighScoreService.instance = null;
         typeof(HighScoreService).GetField("sessionScore", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);

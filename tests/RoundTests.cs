@@ -99,10 +99,11 @@ public class RoundTests
     }
 
     [Fact]
-    public void TheClockEndsTheGameAndANewBestIsKeptOnTheDevice()
+    public void TheClockEndsTheGameAndANewBestIsKeptOnTheDeviceAndSent()
     {
+        using var server = new Server();
         var prefs = Game.NewFile();
-        var game = new Game(prefs);
+        var game = new Game(prefs, server.Url);
         game.Click("PlayGame");
         foreach (var piece in Pieces(ReceiveMoney(game), Values))
         {
@@ -119,8 +120,13 @@ public class RoundTests
         Assert.Equal(score.ToString(), round.highScoreText.text);
         Assert.False(round.playAgainButton.gameObject.activeSelf);
 
+        game.Until(() => File.Exists(server.File));
+        game.Click("Highscores");
+        game.Until(() => !Game.Find<HighscoresControllerScript>().loadingIndicator.activeSelf);
+        Assert.Equal(new[] { $"1 Guest {score} (mine)" }, HighscoresTests.Rows());
+
         // The next run knows the best; a game below it offers to play again.
-        game = new Game(prefs);
+        game = new Game(prefs, server.Url);
         Assert.Equal(score, HighScoreService.instance.GetMyHighScore().score);
         game.Click("PlayGame");
         ReceiveMoney(game);

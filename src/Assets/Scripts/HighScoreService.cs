@@ -13,7 +13,7 @@ namespace Assets.Scripts
     {
         public static HighScoreService instance;
 
-        private const string WEBSERVICE_URL = "http://www.highscores.example/HighScoresWebAPI";
+        private static string WEBSERVICE_URL => Environment.GetEnvironmentVariable("HIGHSCORES_URL") ?? "http://www.highscores.example/HighScoresWebAPI";
         private const string GAME_NAME = "IceCreamCashier";
 
         /// <summary>
