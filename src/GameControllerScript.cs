@@ -430,10 +430,10 @@ public class GameControllerScript : MonoBehaviour
             switch (item.Name)
             {
                 case "Chocolate chips":
-                    topping = Instantiate(iceCreamToppingFlakePrefab);
+                    topping = Instantiate(iceCreamToppingChocolateChipsPrefab);
                     break;
                 case "Flake":
-                    topping = Instantiate(iceCreamToppingChocolateChipsPrefab);
+                    topping = Instantiate(iceCreamToppingFlakePrefab);
                     break;
                 case "Sprinkles":
                     topping = Instantiate(iceCreamToppingSprinklesPrefab);

@@ -41,6 +41,32 @@ public class RoundTests
     }
 
     [Fact]
+    public void EachToppingOfAnOrderIsDrawnWithItsPrefab()
+    {
+        var prefabs = new Dictionary<string, string>
+        {
+            ["iceCreamToppingFlakePrefab(Clone)"] = "Flake",
+            ["iceCreamToppingChocolateChipsPrefab(Clone)"] = "Chocolate chips",
+            ["iceCreamToppingSprinklesPrefab(Clone)"] = "Sprinkles",
+        };
+        var seen = new HashSet<string>();
+        var game = new Game();
+        game.Click("PlayGame");
+        for (int order = 0; order < 20 && seen.Count < 3; order++)
+        {
+            game.Seconds(1.2f);
+            var round = Game.Find<GameControllerScript>();
+            var ordered = round.iceCreamDescriptionText.text.Split(',').Where(prefabs.ContainsValue).ToList();
+            var drawn = round.iceCreamPanel.transform.Find("iceCreamToppingPanelPrefab(Clone)").Cast<Transform>()
+                .Select(topping => prefabs[topping.gameObject.name]).ToList();
+            Assert.Equal(ordered, drawn);
+            seen.UnionWith(drawn);
+            game.Click("PlayGameAgain");
+        }
+        Assert.Equal(3, seen.Count);
+    }
+
+    [Fact]
     public void ExactChangeInTheFewestPiecesIsPerfectAndCountsUp()
     {
         var game = new Game();
