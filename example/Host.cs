@@ -22,8 +22,9 @@ public static class Host
     {
         var words = line.Trim().Split(' ', 2);
         var argument = words.Length > 1 ? words[1] : "";
-        var target = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => Method(b.GetType(), words[0]) != null);
-        var method = target != null ? Method(target.GetType(), words[0]) : typeof(Interop).GetMethod(words[0], BindingFlags.Public | BindingFlags.Static);
+        var (target, method) = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>()
+            .Select(b => (b, Method(b.GetType(), words[0]))).FirstOrDefault(found => found.Item2 != null);
+        method ??= typeof(Interop).GetMethod(words[0], BindingFlags.Public | BindingFlags.Static);
         if (method == null)
         {
             Console.WriteLine($"nothing here answers to '{words[0]}'");

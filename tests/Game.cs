@@ -52,6 +52,9 @@ public sealed class Game
         }
     }
 
+    /// <summary>Plays frames until the Highscores screen has its list (or has given up on it).</summary>
+    public void UntilListed() => Until(() => !Find<HighscoresControllerScript>().loadingIndicator.activeSelf);
+
     public static T Find<T>() => UnityEngine.Object.FindObjectOfType<T>();
 
     public static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();

@@ -22,7 +22,7 @@ public class HighscoresTests
         var game = new Game(highscores: server.Url);
         PlayerPrefs.SetString(HighScoreProperty.Id, Me);
         game.Click("Highscores");
-        game.Until(() => !Game.Find<HighscoresControllerScript>().loadingIndicator.activeSelf);
+        game.UntilListed();
         return game;
     }
 
@@ -39,7 +39,7 @@ public class HighscoresTests
         Assert.Equal(new[] { "1 Me 60 (mine)", "2 Ann 40" }, Rows());
 
         game.Click("UpdateFor AllTime");
-        game.Until(() => !Game.Find<HighscoresControllerScript>().loadingIndicator.activeSelf);
+        game.UntilListed();
         Assert.Equal(new[] { "1 Bob 90", "2 Ann 50", "3 Me 30 (mine)" }, Rows());
     }
 
@@ -71,7 +71,7 @@ public class HighscoresTests
         {
             var game = new Game();
             game.Click("Highscores");
-            game.Until(() => !Game.Find<HighscoresControllerScript>().loadingIndicator.activeSelf);
+            game.UntilListed();
             Assert.Empty(Rows());
         }
         finally

@@ -21,6 +21,14 @@ public class RoundTests
         }
     }
 
+    static void Give(Game game, IEnumerable<decimal> pieces)
+    {
+        foreach (var piece in pieces)
+        {
+            game.Click($"Change {piece}");
+        }
+    }
+
     /// <summary>Waits for the order and takes the customer's money; an order that owes under 5¢ is dealt again.</summary>
     static decimal ReceiveMoney(Game game)
     {
@@ -72,10 +80,7 @@ public class RoundTests
         var game = new Game();
         game.Click("PlayGame");
         var pieces = Pieces(ReceiveMoney(game), Values).ToList();
-        foreach (var piece in pieces)
-        {
-            game.Click($"Change {piece}");
-        }
+        Give(game, pieces);
         var round = Game.Find<GameControllerScript>();
         Assert.Equal(pieces.Distinct().Count(), round.changePanel.transform.childCount);
         var first = round.changePanel.transform.GetChild(0).GetComponentsInChildren<Text>();
@@ -98,10 +103,7 @@ public class RoundTests
         game.Click("PlayGame");
         var owed = ReceiveMoney(game);
         var biggest = Values.First(v => v <= owed);
-        foreach (var piece in Pieces(owed, Values.Where(v => v != biggest)))
-        {
-            game.Click($"Change {piece}");
-        }
+        Give(game, Pieces(owed, Values.Where(v => v != biggest)));
         var round = Game.Find<GameControllerScript>();
         game.Click("Next");
         Assert.Equal("Correct", round.statusText.text);
@@ -131,10 +133,7 @@ public class RoundTests
         var prefs = Game.NewFile();
         var game = new Game(prefs, server.Url);
         game.Click("PlayGame");
-        foreach (var piece in Pieces(ReceiveMoney(game), Values))
-        {
-            game.Click($"Change {piece}");
-        }
+        Give(game, Pieces(ReceiveMoney(game), Values));
         game.Click("Next");
         game.Seconds(34f);
 
@@ -148,7 +147,7 @@ public class RoundTests
 
         game.Until(() => File.Exists(server.File));
         game.Click("Highscores");
-        game.Until(() => !Game.Find<HighscoresControllerScript>().loadingIndicator.activeSelf);
+        game.UntilListed();
         Assert.Equal(new[] { $"1 Guest {score} (mine)" }, HighscoresTests.Rows());
 
         // The next run knows the best; a game below it offers to play again.
