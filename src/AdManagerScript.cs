@@ -11,6 +11,13 @@ public class AdManagerScript : MonoBehaviour
 
     void Start()
     {
+        // The copy made when the menu scene loads again gives way to the kept one.
+        if (Instance != null)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
         Instance = this;
 
         DontDestroyOnLoad(gameObject);

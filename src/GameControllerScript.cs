@@ -2,6 +2,7 @@ using Assets.Scripts;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -566,7 +567,7 @@ public class GameControllerScript : MonoBehaviour
     }
 
     /// <summary>
-    /// value is parsed with the current culture and must equal a denomination's Value; otherwise
+    /// value is parsed with the invariant culture and must equal a denomination's Value; otherwise
     /// money stays null and money.Type throws.
     /// </summary>
     public void Change(string value)
@@ -575,7 +576,7 @@ public class GameControllerScript : MonoBehaviour
         Money money = null;
         foreach(Money item in denominations)
         {
-            if (item.Value == decimal.Parse(value))
+            if (item.Value == decimal.Parse(value, CultureInfo.InvariantCulture))
             {
                 money = item;
                 changeGivenMonies.Add(item);

@@ -24,6 +24,7 @@ public class HighscoresControllerScript : MonoBehaviour
     private AudioSource buttonAS;
 
     private bool forMonth = true;
+    private Coroutine scoresRequest;
 
     // Use this for initialization
     void Start()
@@ -91,8 +92,12 @@ public class HighscoresControllerScript : MonoBehaviour
 
         loadingIndicator.SetActive(true);
 
-        // Get and render high scores
-        StartCoroutine(HighScoreService.instance.GetHighScores(forMonth, myHighscore.currency, (HighScore[] scores) =>
+        // Get and render high scores; a request still running for the list just cleared is dropped
+        if (scoresRequest != null)
+        {
+            StopCoroutine(scoresRequest);
+        }
+        scoresRequest = StartCoroutine(HighScoreService.instance.GetHighScores(forMonth, myHighscore.currency, (HighScore[] scores) =>
         {
             int number = 1;
 

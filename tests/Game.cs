@@ -18,6 +18,7 @@ public sealed class Game
         Environment.SetEnvironmentVariable("HIGHSCORES_URL", highscores);
         MusicController.instance = null;
         HighScoreService.instance = null;
+        AdManagerScript.Instance = null;
         typeof(HighScoreService).GetField("sessionScore", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
         Interop.pauseGame = false;
         Engine.Reset();

@@ -41,6 +41,13 @@ public class HighscoresTests
         game.Click("UpdateFor AllTime");
         game.UntilListed();
         Assert.Equal(new[] { "1 Bob 90", "2 Ann 50", "3 Me 30 (mine)" }, Rows());
+
+        // Switched again before the month's list came: only the all-time list is drawn.
+        Host.Click("UpdateFor Month");
+        game.Click("UpdateFor AllTime");
+        game.UntilListed();
+        game.Seconds(0.5f);
+        Assert.Equal(new[] { "1 Bob 90", "2 Ann 50", "3 Me 30 (mine)" }, Rows());
     }
 
     [Fact]

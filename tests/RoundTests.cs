@@ -1,3 +1,4 @@
+using System.Globalization;
 using Assets.Scripts;
 using UnityEngine;
 using UnityEngine.UI;
@@ -114,6 +115,11 @@ public class RoundTests
         game.Click("ReceiveMoney");
         game.Click("Change 50");
         game.Click("Change 20");
+        // A device set to a comma-decimal language reads the coin buttons' values the same.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        game.Click("Change 0.25");
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Assert.Equal(3, round.changePanel.transform.childCount);
         game.Click("Clear");
         Assert.Equal("Change Given: 0", round.changeGivenText.text);
         Assert.Equal(0, round.changePanel.transform.childCount);

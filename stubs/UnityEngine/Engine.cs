@@ -5,20 +5,20 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+    public sealed class Coroutine
+    {
+        internal GameObject owner;
+        internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object wait;
+        internal float resumeAt;
+    }
+
     public static class Engine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> awaiting = new List<MonoBehaviour>();
         internal static readonly List<GameObject> doomed = new List<GameObject>();
-        static readonly List<Routine> routines = new List<Routine>();
-
-        class Routine
-        {
-            public GameObject owner;
-            public Stack<IEnumerator> stack = new Stack<IEnumerator>();
-            public object wait;
-            public float resumeAt;
-        }
+        static readonly List<Coroutine> routines = new List<Coroutine>();
 
         /// <summary>Plays one frame that lasted the given real seconds.</summary>
         public static void Step(float seconds)
@@ -44,7 +44,7 @@ namespace UnityEngine
                 {
                     routines.Remove(routine);
                 }
-                else if (routine.wait is WaitForSeconds ? Time.time >= routine.resumeAt : !(routine.wait is WWW www) || www.isDone)
+                else if (routines.Contains(routine) && routine.wait is WaitForSeconds ? Time.time >= routine.resumeAt : !(routine.wait is WWW www) || www.isDone)
                 {
                     Advance(routine);
                 }
@@ -83,15 +83,19 @@ namespace UnityEngine
         }
 
         /// <summary>Runs the routine to its first yield at once, the rest in later frames.</summary>
-        internal static void StartCoroutine(GameObject owner, IEnumerator routine)
+        internal static Coroutine StartCoroutine(GameObject owner, IEnumerator routine)
         {
-            var started = new Routine { owner = owner };
+            var started = new Coroutine { owner = owner };
             started.stack.Push(routine);
             routines.Add(started);
             Advance(started);
+            return started;
         }
 
-        static void Advance(Routine routine)
+        /// <summary>A stopped routine runs on to its next yield at most, and is not resumed.</summary>
+        internal static void StopCoroutine(Coroutine routine) => routines.Remove(routine);
+
+        static void Advance(Coroutine routine)
         {
             try
             {

@@ -94,7 +94,8 @@ namespace UnityEngine
     {
         internal bool started;
 
-        public void StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(gameObject, routine);
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(gameObject, routine);
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
     }
 
     public class Transform : Component, IEnumerable
