@@ -116,9 +116,10 @@ public class RoundTests
         game.Click("Change 50");
         game.Click("Change 20");
         // A device set to a comma-decimal language reads the coin buttons' values the same.
+        var culture = CultureInfo.CurrentCulture;
         CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         game.Click("Change 0.25");
-        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = culture;
         Assert.Equal(3, round.changePanel.transform.childCount);
         game.Click("Clear");
         Assert.Equal("Change Given: 0", round.changeGivenText.text);

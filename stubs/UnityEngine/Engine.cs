@@ -44,7 +44,7 @@ namespace UnityEngine
                 {
                     routines.Remove(routine);
                 }
-                else if (routines.Contains(routine) && routine.wait is WaitForSeconds ? Time.time >= routine.resumeAt : !(routine.wait is WWW www) || www.isDone)
+                else if (routines.Contains(routine) && (routine.wait is WaitForSeconds ? Time.time >= routine.resumeAt : !(routine.wait is WWW www) || www.isDone))
                 {
                     Advance(routine);
                 }
