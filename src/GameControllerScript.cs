@@ -495,7 +495,7 @@ public class GameControllerScript : MonoBehaviour
 
         int baseScore = 10;
         baseScore = (baseScore == 0) ? 1 : baseScore;
-        var accuracy = correctCount == 0 || incorrectCount == 0 ? 1m : (decimal)correctCount / ((decimal)correctCount + (decimal)incorrectCount);
+        var accuracy = correctCount == 0 || incorrectCount == 0 ? 1m : (decimal)correctCount / (correctCount + incorrectCount);
 
         // A wrong total costs 5 seconds, which can push timeLeft below zero and end the game on
         // the next Update.
@@ -522,7 +522,7 @@ public class GameControllerScript : MonoBehaviour
 
                 for (int i = 0; i < denominations.Count; i++)
                 {
-                    if ((denominations[i].Value <= copyBillType))
+                    if (denominations[i].Value <= copyBillType)
                     {
                         if (biggestMoney == null || denominations[i].Value > biggestMoney.Value)
                         {
@@ -547,7 +547,7 @@ public class GameControllerScript : MonoBehaviour
                     statusText.text = "Correct";
 
                     correctCount++;
-                    scoreToAdd += ((decimal)baseScore * accuracy);
+                    scoreToAdd += baseScore * accuracy;
                     break;
                 }
             }
@@ -559,7 +559,7 @@ public class GameControllerScript : MonoBehaviour
                 statusText.text = "Perfect";
 
                 correctCount++;
-                scoreToAdd += ((decimal)(baseScore + cashGivenMoneis.Count) * accuracy);
+                scoreToAdd += (baseScore + cashGivenMoneis.Count) * accuracy;
 
                 timeLeft += 3.0f;
             }
