@@ -40,15 +40,13 @@ public class MoneyFactory
     {
         List<Money> monies = new List<Money>();
 
-        var money = GetMoreMoney(demoninations);
-        monies.Add(money);
+        monies.Add(GetMoreMoney(demoninations));
 
         // Loops while strictly short, so an exact total stops; termination depends on the list
         // holding positive values.
         while (bill > Sum(monies))
         {
-            var m = GetMoreMoney(demoninations);
-            monies.Add(m);
+            monies.Add(GetMoreMoney(demoninations));
         }
 
         return monies;
@@ -58,8 +56,7 @@ public class MoneyFactory
     {
         // Integer Range excludes the upper bound, so every index is reachable; an empty list would
         // throw here.
-        var result = demoninations[UnityEngine.Random.Range(0, demoninations.Count)];
-        return result;
+        return demoninations[UnityEngine.Random.Range(0, demoninations.Count)];
     }
 
     private decimal Sum(List<Money> monies)

@@ -80,7 +80,7 @@ namespace Assets.Scripts
 
         public void SaveToPlayerPrefs(HighScore hs)
         {
-            PlayerPrefs.SetString(HighScoreProperty.Id, hs.id.ToString());
+            PlayerPrefs.SetString(HighScoreProperty.Id, hs.id);
             PlayerPrefs.SetString(HighScoreProperty.Name, hs.name);
             PlayerPrefs.SetInt(HighScoreProperty.Score, hs.score);
             PlayerPrefs.SetString(HighScoreProperty.Currency, hs.currency);
@@ -103,7 +103,7 @@ namespace Assets.Scripts
         {
             WWWForm form = new WWWForm();
             form.AddField("game", GAME_NAME);
-            form.AddField("id", hs.id.ToString());
+            form.AddField("id", hs.id);
             form.AddField("name", hs.name);
             form.AddField("score", hs.score);
             // The server receives the session score under the monthlyScore field.
