@@ -123,7 +123,7 @@ public class GameControllerScript : MonoBehaviour
         myHighscore = HighScoreService.instance.GetMyHighScore();
 
         moneyFactory = new MoneyFactory();
-        denominations = moneyFactory.CreateDemoninations("US");
+        denominations = moneyFactory.CreateDenominations("US");
 
         iceCreamFactory = new IceCreamFactory();
 
@@ -470,12 +470,12 @@ public class GameControllerScript : MonoBehaviour
     /// Worked example: with 3 correct and 1 incorrect, accuracy is 0.75, so a Perfect round with 4
     /// pieces adds (10 + 4) * 0.75 = 10.5. Accuracy is 1 while either count is zero.
     /// </summary>
-    private void CalculateScore(decimal changeToGive, decimal changeGiven, List<Money> cashGivenMoneis)
+    private void CalculateScore(decimal changeToGive, decimal changeGiven, List<Money> cashGivenMonies)
     {
         statusText.text = string.Empty;
 
         // Must be the first turn
-        if (changeToGive == 0 && changeGiven == 0 && cashGivenMoneis.Count == 0)
+        if (changeToGive == 0 && changeGiven == 0 && cashGivenMonies.Count == 0)
         {
             if (!clockStarted)
             {
@@ -516,7 +516,7 @@ public class GameControllerScript : MonoBehaviour
             // largest one not above the change. If that one is missing from the pieces given, the
             // round is only "Correct".
             decimal copyBillType = changeToGive;
-            foreach (Money cashGiven in cashGivenMoneis)
+            foreach (Money cashGiven in cashGivenMonies)
             {
                 Money biggestMoney = null;
 
@@ -532,13 +532,13 @@ public class GameControllerScript : MonoBehaviour
                 }
 
                 Money result = null;
-                for (int i = 0; i < cashGivenMoneis.Count; i++)
+                for (int i = 0; i < cashGivenMonies.Count; i++)
                 {
                     // biggestMoney is non-null here, because the pieces given sum to the change,
                     // so at least one denomination fits under it.
-                    if (cashGivenMoneis[i].Value == biggestMoney.Value)
+                    if (cashGivenMonies[i].Value == biggestMoney.Value)
                     {
-                        result = cashGivenMoneis[i];
+                        result = cashGivenMonies[i];
                     }
                 }
 
@@ -559,7 +559,7 @@ public class GameControllerScript : MonoBehaviour
                 statusText.text = "Perfect";
 
                 correctCount++;
-                scoreToAdd += (baseScore + cashGivenMoneis.Count) * accuracy;
+                scoreToAdd += (baseScore + cashGivenMonies.Count) * accuracy;
 
                 timeLeft += 3.0f;
             }

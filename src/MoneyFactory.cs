@@ -12,7 +12,7 @@ public class MoneyFactory
     /// The country code is not used; the same dollar notes and cent coins are always returned,
     /// largest first.
     /// </summary>
-    public List<Money> CreateDemoninations(string countryCode)
+    public List<Money> CreateDenominations(string countryCode)
     {
         List<Money> result = new List<Money>();
 
@@ -36,27 +36,27 @@ public class MoneyFactory
     /// Paying 3.16 might be $1, 25¢, $5, stopping at 6.25. Duplicates are allowed, and a bill of
     /// zero or less still gets one piece.
     /// </summary>
-    public List<Money> ReceiveMoney(decimal bill, List<Money> demoninations)
+    public List<Money> ReceiveMoney(decimal bill, List<Money> denominations)
     {
         List<Money> monies = new List<Money>();
 
-        monies.Add(GetMoreMoney(demoninations));
+        monies.Add(GetMoreMoney(denominations));
 
         // Loops while strictly short, so an exact total stops; termination depends on the list
         // holding positive values.
         while (bill > Sum(monies))
         {
-            monies.Add(GetMoreMoney(demoninations));
+            monies.Add(GetMoreMoney(denominations));
         }
 
         return monies;
     }
 
-    private Money GetMoreMoney(List<Money> demoninations)
+    private Money GetMoreMoney(List<Money> denominations)
     {
         // Integer Range excludes the upper bound, so every index is reachable; an empty list would
         // throw here.
-        return demoninations[UnityEngine.Random.Range(0, demoninations.Count)];
+        return denominations[UnityEngine.Random.Range(0, denominations.Count)];
     }
 
     private decimal Sum(List<Money> monies)

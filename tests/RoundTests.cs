@@ -6,7 +6,7 @@ using Xunit;
 
 public class RoundTests
 {
-    static readonly decimal[] Values = new MoneyFactory().CreateDemoninations("US").Select(m => m.Value).ToArray();
+    static readonly decimal[] Values = new MoneyFactory().CreateDenominations("US").Select(m => m.Value).ToArray();
 
     static decimal Money(Text text) => decimal.Parse(text.text.TrimStart('$'));
 
