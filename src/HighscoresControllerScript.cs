@@ -73,14 +73,14 @@ public class HighscoresControllerScript : MonoBehaviour
     /// The argument only styles the links through SetHighScoreForText; the request itself reads the
     /// forMonth field.
     /// </summary>
-    void UpdateListWithScores(bool allTime)
+    void UpdateListWithScores(bool monthSelected)
     {
         if (scoreList == null)
         {
             return;
         }
 
-        SetHighScoreForText(allTime);
+        SetHighScoreForText(monthSelected);
 
         // We need to clear previous entries
         while (scoreList.transform.childCount > 0)
