@@ -25,6 +25,18 @@ namespace UnityEngine
         {
             Time.deltaTime = seconds * Time.timeScale;
             Time.time += Time.deltaTime;
+
+            // A scene loaded last frame starts before this frame's updates and clicks, as in the engine.
+            if (SceneManagement.SceneManager.pending is string scene)
+            {
+                SceneManagement.SceneManager.pending = null;
+                foreach (var root in objects.Where(o => o.transform.parent == null && !o.kept).ToList())
+                {
+                    Remove(root);
+                }
+                SceneManagement.SceneManager.scenes[scene]();
+            }
+
             Awake();
 
             var behaviours = Object.FindObjectsOfType<MonoBehaviour>();
@@ -55,17 +67,6 @@ namespace UnityEngine
                 Remove(gameObject);
             }
             doomed.Clear();
-
-            if (SceneManagement.SceneManager.pending is string scene)
-            {
-                SceneManagement.SceneManager.pending = null;
-                foreach (var root in objects.Where(o => o.transform.parent == null && !o.kept).ToList())
-                {
-                    Remove(root);
-                }
-                SceneManagement.SceneManager.scenes[scene]();
-                Awake();
-            }
 
             Render();
         }
