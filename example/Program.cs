@@ -30,5 +30,8 @@ while (!lines.IsCompleted)
     }
 }
 
+// One more frame shows what the last click changed.
+Engine.Step((float)clock.Elapsed.TotalSeconds);
+
 // The engine writes the player's preferences when the app quits.
 PlayerPrefs.Save();
